@@ -13,6 +13,8 @@ public class GameManager : MonoBehaviour {
     public GameObject arrive;
     public GameObject perfect;
     public GameObject tipsPanel;
+    //返回开始的询问面板
+    public GameObject backToStartPanel;
     public GameObject[] starPrefabs;
 
     public RectTransform gridTrans;
@@ -116,7 +118,19 @@ public class GameManager : MonoBehaviour {
         // mid-update.
         if (isBeingDelete == false && s)
         {
-            GetSelectedList(s);
+            // In twoClick the first tap only selects the group; a tap on the selected group clears it.
+            if (clickMode == emClickMode.oneClick || !s.GetComponent<Star>().selected)
+            {
+                foreach (GameObject obj in selectedList)
+                {
+                    obj.GetComponent<Star>().selected = false;
+                }
+                GetSelectedList(s);
+                if (clickMode == emClickMode.twoClick)
+                {
+                    return;
+                }
+            }
             DeleteSelectedList();
         }
     }
@@ -530,14 +544,16 @@ public class GameManager : MonoBehaviour {
     /// </summary>
     public void BackToStartClicked()
     {
+        backToStartPanel.SetActive(true);
     }
     public void BackToStartYes()
     {
-        
+        backToStartPanel.SetActive(false);
+        tipsPanel.SetActive(true);
     }
     public void BackToStartNo()
     {
-        
+        backToStartPanel.SetActive(false);
     }
 
     /// <summary>

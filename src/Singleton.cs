@@ -1,0 +1,19 @@
+/// <summary>
+/// 普通类单例: the one instance is made on first use.
+/// </summary>
+public class Singleton<T> where T : class, new()
+{
+    private static T mInstance;
+
+    public static T Instance
+    {
+        get
+        {
+            if (mInstance == null)
+            {
+                mInstance = new T();
+            }
+            return mInstance;
+        }
+    }
+}

@@ -1,0 +1,32 @@
+using System.Collections.Generic;
+using Xunit;
+
+// Job 10: the event bus.
+public class EventManagerTests
+{
+    [Fact]
+    public void ListenersRunInOrderAndCanLeaveDuringSend()
+    {
+        List<string> calls = new List<string>();
+        EventManager.OnEvent first = null;
+        first = param =>
+        {
+            calls.Add("first");
+            EventManager.Instance.UnRegister("key", first);
+        };
+        EventManager.OnEvent second = param => calls.Add("second " + param[0]);
+        Assert.True(EventManager.Instance.Register("key", first));
+        Assert.True(EventManager.Instance.Register("key", second));
+        Assert.False(EventManager.Instance.Register("key", second));
+
+        Assert.True(EventManager.Instance.Send("key", 1));
+        Assert.True(EventManager.Instance.Send("key", 2));
+        Assert.Equal(new[] { "first", "second 1", "second 2" }, calls);
+
+        EventManager.Instance.UnRegister("key");
+        Assert.False(EventManager.Instance.Send("key"));
+        EventManager.Instance.Register("other", second);
+        EventManager.Instance.OnRecycled();
+        Assert.False(EventManager.Instance.Send("other"));
+    }
+}
