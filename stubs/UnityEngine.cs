@@ -225,7 +225,7 @@ namespace UnityEngine
     /// </summary>
     public static class Engine
     {
-        public const float deltaTime = 1f / 60;
+        private const float deltaTime = 1f / 60;
         private static double time;
         internal static List<MonoBehaviour> starting = new List<MonoBehaviour>();
         internal static List<GameObject> doomed = new List<GameObject>();
