@@ -93,16 +93,19 @@ public class EventManager : MonoSingleton<EventManager>
             {
                 return false;
             }
-            var node = mEventList.First;
-            LinkedListNode<OnEvent> tmpNode = null;
-            while (node != null)
+            // The nodes are saved before the first call. A listener removed during the call, by
+            // itself or by another, has left the list (its List is null) and is skipped.
+            var nodes = new List<LinkedListNode<OnEvent>>();
+            for (var node = mEventList.First; node != null; node = node.Next)
             {
-                var listener = node.Value;
-                // The next node is saved before the call. If the listener removes its own node,
-                // that node's Next becomes null and iteration resumes from the saved node.
-                tmpNode = node.Next;
-                listener(param);
-                node = node.Next != null ? node.Next : tmpNode;
+                nodes.Add(node);
+            }
+            foreach (var node in nodes)
+            {
+                if (node.List != null)
+                {
+                    node.Value(param);
+                }
             }
             return true;
         }

@@ -633,7 +633,8 @@ public class GameManager : MonoBehaviour {
     {
         int count = leaveStarList.Count;
         // Removes the tiles left with no move, 0.08s apart. Then the level advances if the target
-        // was met, otherwise the game is over.
+        // was met, otherwise the game is over. Taps are ignored until the last one is removed.
+        isBeingDelete = true;
         for (int i = count - 1; i >= 0; i--)
         {
             GameObject gb = (GameObject)leaveStarList[i];
@@ -644,6 +645,7 @@ public class GameManager : MonoBehaviour {
             Destroy(gb);
             yield return new WaitForSeconds(0.08f);
         }
+        isBeingDelete = false;
 
         if (bIsPass)
         {

@@ -23,6 +23,25 @@ public class EventManagerTests
         Assert.True(EventManager.Instance.Send("key", 2));
         Assert.Equal(new[] { "first", "second 1", "second 2" }, calls);
 
+        // A listener that removes itself and the next one, or the whole key: no removed one runs,
+        // the later ones still do.
+        EventManager.OnEvent leaving = null;
+        leaving = param =>
+        {
+            EventManager.Instance.UnRegister("two", leaving);
+            EventManager.Instance.UnRegister("two", second);
+        };
+        EventManager.OnEvent clearing = param => EventManager.Instance.UnRegister("all");
+        EventManager.Instance.Register("two", leaving);
+        EventManager.Instance.Register("two", second);
+        EventManager.Instance.Register("two", first);
+        EventManager.Instance.Register("all", clearing);
+        EventManager.Instance.Register("all", second);
+        calls.Clear();
+        EventManager.Instance.Send("two", 3);
+        EventManager.Instance.Send("all", 4);
+        Assert.Equal(new[] { "first" }, calls);
+
         EventManager.Instance.UnRegister("key");
         Assert.False(EventManager.Instance.Send("key"));
         EventManager.Instance.Register("other", second);

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -133,7 +134,21 @@ public class GameTests
         Start();
         ApplicationData.Instance.SCORE = 790;
         Paint((0, 8, 0), (0, 9, 0));
-        host.Command("tap 0 9");
+        // A leftover tile tapped while the sweep is running starts no second sweep.
+        var leftover = host.TileAt(5, 5).GetComponent<LongPressOrClickEventtrigger>();
+        host.TileAt(0, 9).GetComponent<LongPressOrClickEventtrigger>().OnPointerClick(new PointerEventData());
+        while (host.TileAt(9, 9) != null)
+        {
+            Engine.Frame();
+        }
+        leftover.OnPointerClick(new PointerEventData());
+        while (TileCount() > 0)
+        {
+            Engine.Frame();
+        }
+        // One effect for each of the 100 tiles, beside the two "+20" labels.
+        Assert.Equal(102, host.game.gridTrans.childCount);
+        Engine.RunUntilIdle();
         Assert.Contains("arrive: Animation.Play", log.ToString());
         Assert.Equal("关卡   2", host.game.levelText.text);
         Assert.Equal("目标   1650", host.game.tarScoreText.text);
