@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Xunit;
 
-// Job 10: the event bus.
+// The event bus.
 public class EventManagerTests
 {
     [Fact]

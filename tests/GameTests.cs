@@ -8,7 +8,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Jobs 1 to 9, through the example host's scene and commands.
+// The game, through the example host's scene and commands.
 public class GameTests
 {
     private readonly StringWriter log = new StringWriter();
