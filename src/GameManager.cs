@@ -144,7 +144,7 @@ public class GameManager : MonoBehaviour {
             //糖果颜色
             int starColorIndex = UnityEngine.Random.Range(0, starPrefabs.Length);
             //创建糖果
-            GameObject starObj = Instantiate(starPrefabs[starColorIndex], gridTrans) as GameObject;
+            GameObject starObj = Instantiate(starPrefabs[starColorIndex], gridTrans);
             starObj.name = i.ToString();
             Star star = starObj.GetComponent<Star>();
             star.color = starColorIndex;
@@ -447,10 +447,10 @@ public class GameManager : MonoBehaviour {
             GameObject obj = selectedList.Dequeue();
             int starColor = obj.GetComponent<Star>().color;
             //粒子效果
-            GameObject effect = Instantiate(starEffectPrefab[starColor], this.gridTrans) as GameObject;
+            GameObject effect = Instantiate(starEffectPrefab[starColor], this.gridTrans);
             effect.GetComponent<RectTransform>().localPosition = obj.transform.localPosition;
             ParticleSystem effectParticle = effect.transform.GetComponent<ParticleSystem>();
-            GameObject scoreObj = Instantiate(scorePre, this.gridTrans) as GameObject;
+            GameObject scoreObj = Instantiate(scorePre, this.gridTrans);
             scoreObj.GetComponent<RectTransform>().localPosition = obj.transform.localPosition;
             scoreObj.transform.GetChild(0).GetComponent<Text>().text = "+" + (10 + 5 * (count - 2));
             scoreList.Enqueue(scoreObj);
@@ -639,7 +639,7 @@ public class GameManager : MonoBehaviour {
         {
             GameObject gb = (GameObject)leaveStarList[i];
             int starColor = gb.GetComponent<Star>().color;
-            GameObject effect = Instantiate(starEffectPrefab[starColor], this.gridTrans) as GameObject;
+            GameObject effect = Instantiate(starEffectPrefab[starColor], this.gridTrans);
             effect.GetComponent<RectTransform>().localPosition = gb.transform.localPosition;
             ParticleSystem effectParticle = effect.transform.GetComponent<ParticleSystem>();
             Destroy(gb);
