@@ -137,8 +137,6 @@ public class GameManager : MonoBehaviour {
 
     public void InitStarsMatrix()
     {
-        List<GameObject> starList = new List<GameObject>();
-        starList.Clear();
         for (int i = 0; i < starArr.Length; i++)
         {
             //糖果颜色
@@ -171,10 +169,6 @@ public class GameManager : MonoBehaviour {
                  OnClickItem(btn.gameObject);
              }
             );
-            
-                       
-
-            starList.Add(starObj);
         }
         
     }
