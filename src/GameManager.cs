@@ -154,9 +154,7 @@ public class GameManager : MonoBehaviour {
             // Starts 730 units above its cell, then falls into place. Delay is (i+j)*0.025s, at
             // most 18*0.025 = 0.45s for cell 9,9.
             starObj.GetComponent<RectTransform>().localPosition = getPositionByIndex(indexj, indexi) + new Vector2(0, 730);
-            // getPositionByIndex(indexi, indexj).x equals -324+72*indexj, the same value as
-            // desPosition.y, so the fall ends on the cell.
-            var tweener = starObj.GetComponent<RectTransform>().DOLocalMoveY(getPositionByIndex(indexi, indexj).x, 0.2f);
+            var tweener = starObj.GetComponent<RectTransform>().DOLocalMoveY(getPositionByIndex(indexj, indexi).y, 0.2f);
             tweener.SetDelay(indexj * 0.025f + indexi * 0.025f);
             tweener.SetEase(Ease.InOutQuart);
             star.desPosition = getPositionByIndex(indexj, indexi);
