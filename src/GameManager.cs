@@ -236,7 +236,6 @@ public class GameManager : MonoBehaviour {
         {
             //从队列中获取一个糖果对象，判断是否进入被选择的队列中
             GameObject obj = queue.Dequeue();
-            GameObject newObj = null;
             
             //拿到该对象在棋盘的坐标
             int i = obj.GetComponent<Star>().GetIndexI();
@@ -245,25 +244,22 @@ public class GameManager : MonoBehaviour {
             
             if (i + 1 < rowNum)
             {
-                var UpObj = starsMatrix[i + 1, j];
-                newObj = UpObj;
-                if (UpObj == true && newObj.GetComponent<Star>().selected == false && newObj.GetComponent<Star>().color == obj.GetComponent<Star>().color)
+                var upObj = starsMatrix[i + 1, j];
+                if (upObj && upObj.GetComponent<Star>().selected == false && upObj.GetComponent<Star>().color == obj.GetComponent<Star>().color)
                     queue.Enqueue(starsMatrix[i + 1, j]);
             }
             //判断该对象下面对象是否可以进入队列
             if (i - 1 >= 0)
             {
-                var DownObj = starsMatrix[i - 1, j];
-                newObj = DownObj;
-                if (DownObj == true && newObj.GetComponent<Star>().selected == false && newObj.GetComponent<Star>().color == obj.GetComponent<Star>().color)
+                var downObj = starsMatrix[i - 1, j];
+                if (downObj && downObj.GetComponent<Star>().selected == false && downObj.GetComponent<Star>().color == obj.GetComponent<Star>().color)
                     queue.Enqueue(starsMatrix[i - 1, j]);
             }
             //判断该对象左边对象是否可以进入队列
             if (j - 1 >= 0)
             {
                 var leftObj = starsMatrix[i, j - 1];
-                newObj = leftObj;
-                if (leftObj == true && newObj.GetComponent<Star>().selected == false && newObj.GetComponent<Star>().color == obj.GetComponent<Star>().color)
+                if (leftObj && leftObj.GetComponent<Star>().selected == false && leftObj.GetComponent<Star>().color == obj.GetComponent<Star>().color)
                     queue.Enqueue(starsMatrix[i, j - 1]);
             }
 
@@ -271,8 +267,7 @@ public class GameManager : MonoBehaviour {
             if (j + 1 < colNum)
             {
                 var rightObj = starsMatrix[i, j + 1];
-                newObj = rightObj;
-                if (rightObj == true && newObj.GetComponent<Star>().selected == false && newObj.GetComponent<Star>().color == obj.GetComponent<Star>().color)
+                if (rightObj && rightObj.GetComponent<Star>().selected == false && rightObj.GetComponent<Star>().color == obj.GetComponent<Star>().color)
                     queue.Enqueue(starsMatrix[i, j + 1]);
             }
 
