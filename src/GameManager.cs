@@ -392,13 +392,12 @@ public class GameManager : MonoBehaviour {
         int count = selectedList.Count;
        
         Queue<GameObject> scoreList = new Queue<GameObject>();
-        scoreList.Clear();
         // Each tile is worth 10 + 5*(count-2). For example, 5 tiles give 5*25 = 125.
         ApplicationData.Instance.SCORE += count * (10 + 5 * (count - 2));
         curScoreText.text = ApplicationData.Instance.SCORE.ToString();
         // The slider shows progress as a fraction of the target. It goes past 1 only if the
         // slider's own range allows it.
-        slider.DOValue((float)ApplicationData.Instance.SCORE / (float)passNeedScore, 0.5f);
+        slider.DOValue((float)ApplicationData.Instance.SCORE / passNeedScore, 0.5f);
         isBeingDelete = true;
         if (count >= 2)
         {
