@@ -571,7 +571,7 @@ public class GameManager : MonoBehaviour {
     {
         oneClick, twoClick
     }
-    emClickMode clickMode = new emClickMode();
+    emClickMode clickMode = emClickMode.oneClick;
     public void ClickModeClicked(GameObject gb)
     {
         if (gb.GetComponent<Toggle>().isOn)
@@ -590,7 +590,7 @@ public class GameManager : MonoBehaviour {
     {
         GameReady, GamePlay, GameEnd, GameOver
     }
-    emGameState gameState = new emGameState();
+    emGameState gameState = emGameState.GameReady;
 
     private void SetLevelInfo(int level)
     {
