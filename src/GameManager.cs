@@ -246,21 +246,21 @@ public class GameManager : MonoBehaviour {
             {
                 var upObj = starsMatrix[i + 1, j];
                 if (upObj && upObj.GetComponent<Star>().selected == false && upObj.GetComponent<Star>().color == obj.GetComponent<Star>().color)
-                    queue.Enqueue(starsMatrix[i + 1, j]);
+                    queue.Enqueue(upObj);
             }
             //判断该对象下面对象是否可以进入队列
             if (i - 1 >= 0)
             {
                 var downObj = starsMatrix[i - 1, j];
                 if (downObj && downObj.GetComponent<Star>().selected == false && downObj.GetComponent<Star>().color == obj.GetComponent<Star>().color)
-                    queue.Enqueue(starsMatrix[i - 1, j]);
+                    queue.Enqueue(downObj);
             }
             //判断该对象左边对象是否可以进入队列
             if (j - 1 >= 0)
             {
                 var leftObj = starsMatrix[i, j - 1];
                 if (leftObj && leftObj.GetComponent<Star>().selected == false && leftObj.GetComponent<Star>().color == obj.GetComponent<Star>().color)
-                    queue.Enqueue(starsMatrix[i, j - 1]);
+                    queue.Enqueue(leftObj);
             }
 
             //判断该对象右边对象是否可以进入队列 
@@ -268,7 +268,7 @@ public class GameManager : MonoBehaviour {
             {
                 var rightObj = starsMatrix[i, j + 1];
                 if (rightObj && rightObj.GetComponent<Star>().selected == false && rightObj.GetComponent<Star>().color == obj.GetComponent<Star>().color)
-                    queue.Enqueue(starsMatrix[i, j + 1]);
+                    queue.Enqueue(rightObj);
             }
 
             if (!obj.GetComponent<Star>().selected)
